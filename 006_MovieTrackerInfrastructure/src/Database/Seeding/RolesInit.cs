@@ -1,0 +1,44 @@
+using MovieTracker.Infrastructure.Identity;
+using System;
+using System.Collections.Generic;
+
+namespace MovieTracker.Infrastructure.Database.Seeding
+{
+    /// <summary>
+    /// Builds the fixed role rows used as seed data.
+    /// </summary>
+    class RolesInit
+    {
+        /// <summary>
+        /// Returns a new list on each call, holding the Admin role (id 1) and the Customer role (id
+        /// 2).
+        /// </summary>
+        public List<Role> GetRoles()
+        {
+            List<Role> roles = new List<Role>();
+
+            // Ids are given explicitly because seed data needs fixed keys that other seed rows can
+            // refer to.
+            var admin = new Role
+            {
+                Id = 1,
+                Name = "Admin",
+                NormalizedName = "ADMIN",
+                ConcurrencyStamp = Guid.NewGuid().ToString()
+            };
+
+            var customer = new Role
+            {
+                Id = 2,
+                Name = "Customer",
+                NormalizedName = "CUSTOMER",
+                ConcurrencyStamp = Guid.NewGuid().ToString()
+            };
+
+            roles.Add(admin);
+            roles.Add(customer);
+
+            return roles;
+        }
+    }
+}
