@@ -25,6 +25,7 @@ namespace MovieTracker.Infrastructure.API
             // Read once at construction; if the key is absent this is null and the URLs carry an
             // empty api_key value.
             _apiKey = configuration["Tmdb:ApiKey"];
+            _baseUrl = configuration["Tmdb:BaseUrl"] ?? _baseUrl;
 
         }
 

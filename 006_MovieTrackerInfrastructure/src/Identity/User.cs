@@ -16,7 +16,7 @@ namespace MovieTracker.Infrastructure.Identity
         /// Set in UTC when the object is built, so a loaded user gets the stored value instead.
         /// </summary>
         public virtual DateTime CreatedDate { get; set; } = DateTime.UtcNow;
-        public virtual string ProfileImagePath {  get; set; }
+        public virtual string? ProfileImagePath {  get; set; }
         /// <summary>
         /// Both lists start out public until the user changes it.
         /// </summary>

@@ -7,7 +7,7 @@ namespace MovieTracker.Infrastructure.DTO.Tmdb
     /// </summary>
     public class TmdbTvSearcheResultDto
         {
-            public List<TmdbTvSearchItemDto> Results { get; set; }
+            public List<TmdbTvSeriesDto> Results { get; set; }
             
         }
 }

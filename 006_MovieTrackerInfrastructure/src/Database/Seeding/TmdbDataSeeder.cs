@@ -1,6 +1,5 @@
 using MovieTracker.Domain.Entities;
 using MovieTracker.Infrastructure.API;
-using MovieTracker.Infrastructure.Database.Context;
 using MovieTracker.Infrastructure.DTO.Tmdb;
 using Microsoft.EntityFrameworkCore;
 

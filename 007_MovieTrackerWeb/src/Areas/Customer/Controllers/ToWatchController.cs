@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using MovieTracker.Application.Abstraction;
 using MovieTracker.Application.ViewModels;
+using MovieTracker.Domain.Entities;
 
 namespace MovieTracker.Web.Areas.Customer.Controllers
 {
@@ -81,7 +82,7 @@ namespace MovieTracker.Web.Areas.Customer.Controllers
         public async Task<IActionResult> RemoveFromWatchlist(int movieId)
         {
             int userId = await _securityService.GetCurrentUserId(User);
-            await _movieService.RemoveMovieFromUserWatchList(userId, movieId);
+            await _movieService.RemoveMovieFromUserWatchList(userId, movieId, MovieListType.ToWatch);
             return RedirectToAction("Index", "ToWatch");
         }
 
@@ -89,7 +90,7 @@ namespace MovieTracker.Web.Areas.Customer.Controllers
         public async Task<IActionResult> RemoveSeriesFromWatchlist(int seriesId)
         {
             int userId = await _securityService.GetCurrentUserId(User);
-            await _seriesServis.RemoveSeriesFromUserWatchList(userId, seriesId);
+            await _seriesServis.RemoveSeriesFromUserWatchList(userId, seriesId, MovieListType.ToWatch);
             return RedirectToAction("Index", "ToWatch");
         }
     }

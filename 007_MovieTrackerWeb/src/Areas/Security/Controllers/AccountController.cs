@@ -19,7 +19,7 @@ namespace MovieTracker.Web.Areas.Security.Controllers
         }
 
         /// <summary>
-        /// Registers with the User role only, then signs the new account in with the same
+        /// Registers with the Customer role only, then signs the new account in with the same
         /// credentials.
         /// </summary>
         [HttpPost]
@@ -28,7 +28,7 @@ namespace MovieTracker.Web.Areas.Security.Controllers
         {
             if (ModelState.IsValid)
             {
-                string[]? errors = await _accountService.Register(registerVM, Roles.User);
+                string[]? errors = await _accountService.Register(registerVM, Roles.Customer);
 
                 // A null array means success; any non-null array, even an empty one, is treated as
                 // failure.

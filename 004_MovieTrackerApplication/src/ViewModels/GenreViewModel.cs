@@ -1,0 +1,8 @@
+namespace MovieTracker.Application.ViewModels
+{
+    public class GenreViewModel
+    {
+        public int Id { get; set; }
+        public string? Name { get; set; }
+    }
+}
