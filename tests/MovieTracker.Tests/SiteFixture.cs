@@ -15,7 +15,7 @@ namespace MovieTracker.Tests;
 /// </summary>
 public class SiteFixture : WebApplicationFactory<Program>, IAsyncLifetime
 {
-    public const string StubUrl = "http://127.0.0.1:5015";
+    public readonly string StubUrl = "http://127.0.0.1:" + FreePort();
     private readonly string _database = "movietracker_test_" + Guid.NewGuid().ToString("N")[..8];
     private Process? _stub;
 
@@ -44,6 +44,15 @@ public class SiteFixture : WebApplicationFactory<Program>, IAsyncLifetime
         var context = scope.ServiceProvider.GetRequiredService<MovieTrackerDbContext>();
         for (int i = 0; i < 600 && !await context.SeedHistories.AnyAsync(); i++)
             await Task.Delay(100);
+    }
+
+    private static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     private static async Task<bool> Answers(HttpClient client, string url)
