@@ -30,4 +30,94 @@ public class HomeAndAccountTests(SiteFixture site)
         Assert.Contains("/Home/MovieDetails/9029\">The Long Star Winter</a>", html);
         Assert.Contains("/Customer/Series/SeriesDetails/7001\">The Tin Parliament</a>", html);
     }
+
+    [Fact]
+    public async Task PublicMoviePageShowsTheMovie()
+    {
+        string html = await site.NewClient().GetStringAsync("/Home/MovieDetails/9013");
+        Assert.Contains("<h1>Starling Protocol</h1>", html);
+        Assert.Equal(HttpStatusCode.OK, (await site.NewClient().GetAsync("/Home/Privacy")).StatusCode);
+    }
+
+    [Fact]
+    public async Task AdminLogsInAndWrongPasswordIsShown()
+    {
+        var client = await site.AdminAsync();
+        Assert.Contains("Log out (admin)", await client.GetStringAsync("/"));
+
+        var failed = await SiteFixture.PostAsync(site.NewClient(), "/Security/Account/Login", new() { ["Username"] = "admin", ["Password"] = "wrong" });
+        Assert.Equal(HttpStatusCode.OK, failed.StatusCode);
+        Assert.Contains("Wrong user name or password.", await failed.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task RegisterSignsInAsCustomerAndWeakPasswordShowsIdentityErrors()
+    {
+        var (client, userName) = await site.NewCustomerAsync();
+        Assert.Contains($"Log out ({userName})", await client.GetStringAsync("/"));
+        using (var scope = site.Services.CreateScope())
+        {
+            var users = scope.ServiceProvider.GetRequiredService<UserManager<User>>();
+            Assert.Equal(["Customer"], await users.GetRolesAsync((await users.FindByNameAsync(userName))!));
+        }
+
+        var anonymous = site.NewClient();
+        var weak = await SiteFixture.PostAsync(anonymous, "/Security/Account/Register", new()
+        {
+            ["FirstName"] = "F", ["LastName"] = "L", ["Username"] = "weak" + userName, ["Email"] = "weak@example.com",
+            ["Password"] = "abc", ["RepeatedPassword"] = "abc"
+        }, "/Security/Account/Register");
+        string html = WebUtility.HtmlDecode(await weak.Content.ReadAsStringAsync());
+        Assert.Equal(HttpStatusCode.OK, weak.StatusCode);
+        Assert.Contains("Passwords must be at least 6 characters.", html);
+        Assert.DoesNotContain("Log out", html);
+    }
+
+    [Fact]
+    public async Task LogoutSignsOut()
+    {
+        var (client, _) = await site.NewCustomerAsync();
+        var response = await client.GetAsync("/Security/Account/Logout");
+        Assert.Equal("/Security/Account/Login", response.Headers.Location?.OriginalString);
+        var profile = await client.GetAsync("/Customer/Profile/Index");
+        Assert.StartsWith("http://localhost/Security/Account/Login", profile.Headers.Location?.ToString());
+    }
+
+    [Fact]
+    public async Task ChangePasswordTakesTheNewOneAndRefusesAWrongCurrentOne()
+    {
+        var (client, userName) = await site.NewCustomerAsync();
+        var wrong = await SiteFixture.PostAsync(client, "/Security/Account/ChangePassword", new()
+        {
+            ["CurrentPassword"] = "Wrong1!", ["NewPassword"] = "Newer1!", ["ConfirmPassword"] = "Newer1!"
+        }, "/Security/Account/ChangePassword");
+        Assert.Contains("The current password you entered is incorrect.", await wrong.Content.ReadAsStringAsync());
+
+        var changed = await SiteFixture.PostAsync(client, "/Security/Account/ChangePassword", new()
+        {
+            ["CurrentPassword"] = "Secret1!", ["NewPassword"] = "Newer1!", ["ConfirmPassword"] = "Newer1!"
+        }, "/Security/Account/ChangePassword");
+        Assert.Equal("/Customer/Profile", changed.Headers.Location?.OriginalString);
+
+        var login = await SiteFixture.PostAsync(site.NewClient(), "/Security/Account/Login", new() { ["Username"] = userName, ["Password"] = "Newer1!" });
+        Assert.Equal(HttpStatusCode.Redirect, login.StatusCode);
+    }
+
+    [Fact]
+    public async Task PrivacySettingsAreStored()
+    {
+        var (client, userName) = await site.NewCustomerAsync();
+        Assert.Contains("checked", await client.GetStringAsync("/Security/Account/PrivacySettings"));
+        var saved = await SiteFixture.PostAsync(client, "/Security/Account/PrivacySettings", new()
+        {
+            ["IsWatchedListPublic"] = "false", ["IsToWatchListPublic"] = "true"
+        }, "/Security/Account/PrivacySettings");
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+        Assert.Contains("Nastavení bylo úspěšně uloženo.", WebUtility.HtmlDecode(await client.GetStringAsync("/Security/Account/PrivacySettings")));
+
+        using var scope = site.Services.CreateScope();
+        var user = await scope.ServiceProvider.GetRequiredService<UserManager<User>>().FindByNameAsync(userName);
+        Assert.False(user!.IsWatchedListPublic);
+        Assert.True(user.IsToWatchListPublic);
+    }
 }
