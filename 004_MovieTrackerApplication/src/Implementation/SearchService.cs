@@ -96,10 +96,10 @@ public class SearchService : ISearchService
             // 3 gives 40 - 25 = 15.
             int apiOffset = globalStart - localCount;
             int apiPageSize = 20;
-            // Converts the offset to an online page and an index in it: offset 45 gives page 3,
-            // skip 5.
-            int apiPage = apiOffset / apiPageSize + 1;
-            int skipInPage = apiOffset % apiPageSize;
+            // Online results that are stored were skipped on earlier pages too, so the count starts
+            // again at online page 1: offset 45 skips the first 45 new titles.
+            int apiPage = 1;
+            int skipInPage = apiOffset;
             var apiMovies = new List<Movie>();
 
             // Collects enough to drop the leading skipInPage items and still fill a page.
@@ -220,9 +220,9 @@ public class SearchService : ISearchService
             // Весь pageSize из API с точным смещением
             int apiOffset = globalStart - localCount;
             int apiPageSize = 20;
-            // Offset 20 gives online page 2 and skip 0.
-            int apiPage = apiOffset / apiPageSize + 1;
-            int skipInPage = apiOffset % apiPageSize;
+            // Offset 20 skips the first 20 new series, counted from online page 1.
+            int apiPage = 1;
+            int skipInPage = apiOffset;
 
             var apiSeries = new List<TvSeries>();
 

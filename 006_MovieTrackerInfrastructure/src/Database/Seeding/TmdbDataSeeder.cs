@@ -317,7 +317,7 @@ public class TmdbDataSeeder
     public async Task SeedSeriesSeasonsAndEpisodesAsync()
     {
         // Runs over every stored series and fetches its details again to get the season list.
-        var seriesList = await _context.TvSeries.ToListAsync();
+        var seriesList = await _context.TvSeries.Include(s => s.Seasons).ToListAsync();
 
         foreach (var series in seriesList)
         {
