@@ -429,6 +429,7 @@ namespace MovieTracker.Application.Implementation
                 .Where(uml => uml.UserId == userId &&
                               uml.ListType == MovieListType.ToWatch &&
                               uml.TvSeries != null)
+                .Include(uml => uml.TvSeries!.Seasons)
                 .Select(uml => uml.TvSeries!)
                 .ToListAsync();
         }

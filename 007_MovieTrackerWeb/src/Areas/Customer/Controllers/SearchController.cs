@@ -142,6 +142,7 @@ namespace MovieTracker.Web.Areas.Customer.Controllers
                 var movies = await _movieService.GetToWatchList(uId);
                 foreach (var movie in movies)
                 {
+                    if (movie == null) continue;
                     toWatchItems.Add(new ToWatchViewModel { Movie = movie, TvSeries = null });
                 }
             }
