@@ -1,5 +1,7 @@
 using System.Net;
 using Microsoft.AspNetCore.Identity;
+using Microsoft.EntityFrameworkCore;
+using MovieTracker.Infrastructure.Database;
 using Microsoft.Extensions.DependencyInjection;
 using MovieTracker.Infrastructure.Identity;
 using Xunit;
@@ -26,8 +28,11 @@ public class HomeAndAccountTests(SiteFixture site)
     [Fact]
     public async Task HomePageListsPopularMoviesAndSeries()
     {
-        string html = await site.NewClient().GetStringAsync("/");
-        Assert.Contains("/Home/MovieDetails/9029\">The Long Star Winter</a>", html);
+        // The page lists the stored movies by API id, topped up from the API's popular page.
+        using var scope = site.Services.CreateScope();
+        var first = await scope.ServiceProvider.GetRequiredService<MovieTrackerDbContext>().Movies.OrderBy(m => m.ApiMovieId).FirstAsync();
+        string html = WebUtility.HtmlDecode(await site.NewClient().GetStringAsync("/"));
+        Assert.Contains($"/Home/MovieDetails/{first.ApiMovieId}\">{first.Title}</a>", html);
         Assert.Contains("/Customer/Series/SeriesDetails/7001\">The Tin Parliament</a>", html);
     }
 
