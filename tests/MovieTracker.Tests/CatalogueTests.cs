@@ -24,12 +24,6 @@ public class CatalogueTests(SiteFixture site)
     private static List<int> Ids(string html, string action) =>
         Regex.Matches(html, action + @"/(\d+)""").Select(m => int.Parse(m.Groups[1].Value)).ToList();
 
-    private async Task<T> InScope<T>(Func<MovieTrackerDbContext, Task<T>> query)
-    {
-        using var scope = site.Services.CreateScope();
-        return await query(scope.ServiceProvider.GetRequiredService<MovieTrackerDbContext>());
-    }
-
     private static Task<HttpResponseMessage> Post(HttpClient client, string url, Dictionary<string, string> form) =>
         SiteFixture.PostAsync(client, url, form, MovieIndex);
 
@@ -59,7 +53,7 @@ public class CatalogueTests(SiteFixture site)
     public async Task MovieDetailsShowCastCzProvidersReviewsAndRateLink()
     {
         var (client, userName) = await site.NewCustomerAsync();
-        int id = await InScope(db => db.Movies.Where(m => m.ApiMovieId == 9010).Select(m => m.Id).SingleAsync());
+        int id = await site.DbAsync(db => db.Movies.Where(m => m.ApiMovieId == 9010).Select(m => m.Id).SingleAsync());
         var response = await Post(client, "/Customer/Rating/Add", new() { ["MovieId"] = id.ToString(), ["Score"] = "8", ["Comment"] = "Gripping tram ride" });
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
 
@@ -114,7 +108,7 @@ public class CatalogueTests(SiteFixture site)
     public async Task SeriesDetailsShowSeasonsCastProvidersReviewsFormsAndRateLink()
     {
         var (client, userName) = await site.NewCustomerAsync();
-        int id = await InScope(db => db.TvSeries.Where(s => s.ApiSeriesId == 7002).Select(s => s.Id).SingleAsync());
+        int id = await site.DbAsync(db => db.TvSeries.Where(s => s.ApiSeriesId == 7002).Select(s => s.Id).SingleAsync());
         await Post(client, "/Customer/Rating/Add", new() { ["tvSeriesId"] = id.ToString(), ["Score"] = "6", ["Comment"] = "Noisy flat" });
 
         string html = await client.GetStringAsync("/Customer/Series/SeriesDetails/7002");
@@ -155,7 +149,7 @@ public class CatalogueTests(SiteFixture site)
         html = await client.GetStringAsync("/Customer/Search/Index?query=Tin&searchType=tvseries");
         Assert.Contains("href=\"/Customer/Series/SeriesDetails/7001\">The Tin Parliament</a>", html);
 
-        int userId = await InScope(db => db.Users.Where(u => u.UserName == userName).Select(u => u.Id).SingleAsync());
+        int userId = await site.DbAsync(db => db.Users.Where(u => u.UserName == userName).Select(u => u.Id).SingleAsync());
         html = await client.GetStringAsync($"/Customer/Search/Index?query={userName}&searchType=users");
         Assert.Contains($"/Customer/Profile/UserDetail?userId={userId}\"", html);
         Assert.Contains($"/Customer/Search/WatchedList?userId={userId}\"", html);
@@ -189,22 +183,22 @@ public class CatalogueTests(SiteFixture site)
             using var scope = site.Services.CreateScope();
             await scope.ServiceProvider.GetRequiredService<TmdbDataSeeder>().SeedDataAsync();
         }
-        var original = await InScope(db => db.SeedHistories.OrderByDescending(s => s.LastSeeded).Select(s => s.LastSeeded).FirstAsync());
-        var before = await InScope(Counts);
+        var original = await site.DbAsync(db => db.SeedHistories.OrderByDescending(s => s.LastSeeded).Select(s => s.LastSeeded).FirstAsync());
+        var before = await site.DbAsync(Counts);
         await Seed();
-        Assert.Equal(before, await InScope(Counts));
+        Assert.Equal(before, await site.DbAsync(Counts));
 
         try
         {
-            await InScope(db => db.SeedHistories.ExecuteUpdateAsync(s => s.SetProperty(h => h.LastSeeded, DateTime.UtcNow.AddDays(-8))));
+            await site.DbAsync(db => db.SeedHistories.ExecuteUpdateAsync(s => s.SetProperty(h => h.LastSeeded, DateTime.UtcNow.AddDays(-8))));
             await Seed();
-            Assert.True(await InScope(db => db.SeedHistories.AllAsync(h => h.LastSeeded > DateTime.UtcNow.AddMinutes(-5))));
-            Assert.Equal(3, await InScope(db => db.Seasons.CountAsync(s => s.TvSeriesId == db.TvSeries.Single(t => t.ApiSeriesId == 7001).Id)));
-            Assert.False(await InScope(db => db.Seasons.GroupBy(s => new { s.TvSeriesId, s.SeasonNumber }).AnyAsync(g => g.Count() > 1)));
+            Assert.True(await site.DbAsync(db => db.SeedHistories.AllAsync(h => h.LastSeeded > DateTime.UtcNow.AddMinutes(-5))));
+            Assert.Equal(3, await site.DbAsync(db => db.Seasons.CountAsync(s => s.TvSeriesId == db.TvSeries.Single(t => t.ApiSeriesId == 7001).Id)));
+            Assert.False(await site.DbAsync(db => db.Seasons.GroupBy(s => new { s.TvSeriesId, s.SeasonNumber }).AnyAsync(g => g.Count() > 1)));
         }
         finally
         {
-            await InScope(db => db.SeedHistories.ExecuteUpdateAsync(s => s.SetProperty(h => h.LastSeeded, original)));
+            await site.DbAsync(db => db.SeedHistories.ExecuteUpdateAsync(s => s.SetProperty(h => h.LastSeeded, original)));
         }
     }
 

@@ -1,7 +1,6 @@
 using System.Net;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
-using MovieTracker.Infrastructure.Database;
 using Microsoft.Extensions.DependencyInjection;
 using MovieTracker.Infrastructure.Identity;
 using Xunit;
@@ -29,8 +28,7 @@ public class HomeAndAccountTests(SiteFixture site)
     public async Task HomePageListsPopularMoviesAndSeries()
     {
         // The page lists the stored movies by API id, topped up from the API's popular page.
-        using var scope = site.Services.CreateScope();
-        var first = await scope.ServiceProvider.GetRequiredService<MovieTrackerDbContext>().Movies.OrderBy(m => m.ApiMovieId).FirstAsync();
+        var first = await site.DbAsync(c => c.Movies.OrderBy(m => m.ApiMovieId).FirstAsync());
         string html = WebUtility.HtmlDecode(await site.NewClient().GetStringAsync("/"));
         Assert.Contains($"/Home/MovieDetails/{first.ApiMovieId}\">{first.Title}</a>", html);
         Assert.Contains("/Customer/Series/SeriesDetails/7001\">The Tin Parliament</a>", html);

@@ -18,16 +18,10 @@ public class ListsRatingsProfileTests(SiteFixture site)
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
     }
 
-    private async Task<T> Db<T>(Func<MovieTrackerDbContext, Task<T>> query)
-    {
-        using var scope = site.Services.CreateScope();
-        return await query(scope.ServiceProvider.GetRequiredService<MovieTrackerDbContext>());
-    }
-
-    private Task<int> MovieKey(int apiId) => Db(c => c.Movies.Where(m => m.ApiMovieId == apiId).Select(m => m.Id).SingleAsync());
-    private Task<int> SeriesKey(int apiId) => Db(c => c.TvSeries.Where(s => s.ApiSeriesId == apiId).Select(s => s.Id).SingleAsync());
-    private Task<int> UserId(string userName) => Db(c => c.Users.Where(u => u.UserName == userName).Select(u => u.Id).SingleAsync());
-    private Task<List<Rating>> Ratings(int userId) => Db(c => c.Ratings.Where(r => r.UserId == userId).ToListAsync());
+    private Task<int> MovieKey(int apiId) => site.DbAsync(c => c.Movies.Where(m => m.ApiMovieId == apiId).Select(m => m.Id).SingleAsync());
+    private Task<int> SeriesKey(int apiId) => site.DbAsync(c => c.TvSeries.Where(s => s.ApiSeriesId == apiId).Select(s => s.Id).SingleAsync());
+    private Task<int> UserId(string userName) => site.DbAsync(c => c.Users.Where(u => u.UserName == userName).Select(u => u.Id).SingleAsync());
+    private Task<List<Rating>> Ratings(int userId) => site.DbAsync(c => c.Ratings.Where(r => r.UserId == userId).ToListAsync());
 
     /// <summary>Rates a movie (local key) or, with series set, a series through the Add form.</summary>
     private static Task<HttpResponseMessage> Rate(HttpClient client, int key, int score, bool series = false) =>
@@ -144,7 +138,7 @@ public class ListsRatingsProfileTests(SiteFixture site)
         }, tokenPage);
         Assert.Contains("Unable to update review.", await edit.Content.ReadAsStringAsync());
         await SiteFixture.PostAsync(other, $"/Customer/Rating/Delete/{rating.Id}", new(), tokenPage);
-        Assert.Equal(6, (await Db(c => c.Ratings.SingleAsync(r => r.Id == rating.Id))).Score);
+        Assert.Equal(6, (await site.DbAsync(c => c.Ratings.SingleAsync(r => r.Id == rating.Id))).Score);
     }
 
     [Fact]
@@ -168,7 +162,7 @@ public class ListsRatingsProfileTests(SiteFixture site)
                 { new ByteArrayContent(picture), "NewProfileImage", "me.png" }
             };
             Assert.Equal(HttpStatusCode.Redirect, (await client.PostAsync("/Customer/Profile/Edit", form)).StatusCode);
-            made.Add(webRoot + await Db(c => c.Users.Where(u => u.UserName == userName).Select(u => u.ProfileImagePath!).SingleAsync()));
+            made.Add(webRoot + await site.DbAsync(c => c.Users.Where(u => u.UserName == userName).Select(u => u.ProfileImagePath!).SingleAsync()));
         }
 
         try
@@ -251,7 +245,7 @@ public class ListsRatingsProfileTests(SiteFixture site)
         await Post(client, "/Customer/ToWatch/AddToWatch", ("mediaType", "series"), ("apiId", "7001"));
         int userId = await UserId(userName), movieKey = await MovieKey(9012), seriesKey = await SeriesKey(7001);
 
-        var entries = await Db(c => c.UserMovieLists.Where(e => e.UserId == userId).ToListAsync());
+        var entries = await site.DbAsync(c => c.UserMovieLists.Where(e => e.UserId == userId).ToListAsync());
         Assert.Equal(MovieListType.ToWatch, entries.Single(e => e.MovieId == movieKey).ListType);
         Assert.Equal(MovieListType.Watched, entries.Single(e => e.TvSeriesId == seriesKey).ListType);
         Assert.Equal(2, entries.Count);

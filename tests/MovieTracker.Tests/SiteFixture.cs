@@ -69,6 +69,13 @@ public class SiteFixture : WebApplicationFactory<Program>, IAsyncLifetime
         await base.DisposeAsync();
     }
 
+    /// <summary>Runs a query on a context of its own.</summary>
+    public async Task<T> DbAsync<T>(Func<MovieTrackerDbContext, Task<T>> query)
+    {
+        using var scope = Services.CreateScope();
+        return await query(scope.ServiceProvider.GetRequiredService<MovieTrackerDbContext>());
+    }
+
     /// <summary>A client that keeps its cookies and does not follow redirects.</summary>
     public HttpClient NewClient() => CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
 
