@@ -35,11 +35,12 @@ public class HomeAndAccountTests(SiteFixture site)
     }
 
     [Fact]
-    public async Task PublicMoviePageShowsTheMovie()
+    public async Task PublicMovieAndPrivacyAndErrorPagesShow()
     {
         string html = await site.NewClient().GetStringAsync("/Home/MovieDetails/9013");
         Assert.Contains("<h1>Starling Protocol</h1>", html);
         Assert.Equal(HttpStatusCode.OK, (await site.NewClient().GetAsync("/Home/Privacy")).StatusCode);
+        Assert.Contains("An error occurred while processing your request.", await site.NewClient().GetStringAsync("/Home/Error"));
     }
 
     [Fact]
