@@ -171,6 +171,40 @@ public class CatalogueTests(SiteFixture site)
         Assert.Equal(new[] { 1, 2, 3 }, series.Seasons.Select(s => s.SeasonNumber).Order());
         Assert.Equal(4, series.Seasons.Single(s => s.SeasonNumber == 2).Episodes.Count);
         Assert.Equal(4, await db.TSeriesActors.CountAsync(sa => sa.TvSeriesId == series.Id));
+        Assert.Equal("Charlie,Judge Orlov,Sergeant Vale", string.Join(",",
+            await db.MovieActors.Where(ma => ma.Movie.ApiMovieId == 9029).Select(ma => ma.CharacterName).OrderBy(c => c).ToListAsync()));
+        Assert.Equal("Agent Kell,Captain Hale,Jo,Nico", string.Join(",",
+            await db.TSeriesActors.Where(sa => sa.TvSeriesId == series.Id).Select(sa => sa.CharacterName).OrderBy(c => c).ToListAsync()));
+    }
+
+    [Fact]
+    public async Task CastNamingAnActorTwiceLinksThemOnceWithTheFirstRole()
+    {
+        var twice = new { cast = new[] { new { id = 880210, name = "Bo Twin", character = "Elder twin" }, new { id = 880210, name = "Bo Twin", character = "Younger twin" } } };
+        var tmdb = new FakeTmdb((path, _) => path switch
+        {
+            "/movie/880110/credits" or "/movie/880111/credits" or "/tv/770110/credits" => twice,
+            "/person/880210" => new { id = 880210, name = "Bo Twin" },
+            _ => null
+        });
+        using var scope = site.Services.CreateScope();
+        var db = scope.ServiceProvider.GetRequiredService<MovieTrackerDbContext>();
+        await using var transaction = await db.Database.BeginTransactionAsync(); // rolled back at the end
+        db.Movies.Add(new Movie { ApiMovieId = 880110, Title = "Twin Peak Road" });
+        db.TvSeries.Add(new TvSeries { ApiSeriesId = 770110, Name = "Twin Harbour" });
+        await db.SaveChangesAsync();
+        var seeder = new TmdbDataSeeder(tmdb.Client(), db);
+        await seeder.SeedActorsAsync();
+        await seeder.SeedSeriesActorsAsync();
+        // A movie stored later gets its cast through the movie service.
+        db.Movies.Add(new Movie { ApiMovieId = 880111, Title = "Twin Lake" });
+        await db.SaveChangesAsync();
+        await new MovieService(tmdb.Client(), db).GetMovieCastAsync(880111);
+
+        Assert.Equal("Elder twin,Elder twin", string.Join(",",
+            await db.MovieActors.Where(ma => ma.Actor.TmdbActorId == 880210).Select(ma => ma.CharacterName).ToListAsync()));
+        Assert.Equal("Elder twin", Assert.Single(
+            await db.TSeriesActors.Where(sa => sa.Actor.TmdbActorId == 880210).Select(sa => sa.CharacterName).ToListAsync()));
     }
 
     [Fact]

@@ -1,7 +1,11 @@
 using System.Net;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using MovieTracker.Infrastructure.Database;
 using MovieTracker.Infrastructure.Identity;
 using Xunit;
 
@@ -20,8 +24,17 @@ public class HomeAndAccountTests(SiteFixture site)
         Assert.True(await roles.RoleExistsAsync("Customer"));
         var admin = await users.FindByNameAsync("admin");
         Assert.NotNull(admin);
-        Assert.True(await users.CheckPasswordAsync(admin, "admin"));
+        Assert.True(await users.CheckPasswordAsync(admin, SiteFixture.AdminPassword));
         Assert.True(await users.IsInRoleAsync(admin, "Admin"));
+
+        // Each build of the model seeds the same role rows.
+        var options = new DbContextOptionsBuilder<MovieTrackerDbContext>().UseNpgsql("Host=127.0.0.1").EnableServiceProviderCaching(false).Options;
+        object?[] RoleStamps()
+        {
+            using var db = new MovieTrackerDbContext(options, scope.ServiceProvider.GetRequiredService<IConfiguration>());
+            return db.GetService<IDesignTimeModel>().Model.FindEntityType(typeof(Role))!.GetSeedData().Select(r => r["ConcurrencyStamp"]).ToArray();
+        }
+        Assert.Equal(RoleStamps(), RoleStamps());
     }
 
     [Fact]
@@ -110,6 +123,8 @@ public class HomeAndAccountTests(SiteFixture site)
     [Fact]
     public async Task PrivacySettingsAreStored()
     {
+        var anonymous = await site.NewClient().GetAsync("/Security/Account/PrivacySettings");
+        Assert.StartsWith("/Security/Account/Login", anonymous.Headers.Location!.PathAndQuery);
         var (client, userName) = await site.NewCustomerAsync();
         Assert.Contains("checked", await client.GetStringAsync("/Security/Account/PrivacySettings"));
         var saved = await SiteFixture.PostAsync(client, "/Security/Account/PrivacySettings", new()

@@ -18,12 +18,14 @@ public class SiteFixture : WebApplicationFactory<Program>, IAsyncLifetime
     public readonly string StubUrl = "http://127.0.0.1:" + FreePort();
     private readonly string _database = "movietracker_test_" + Guid.NewGuid().ToString("N")[..8];
     private Process? _stub;
+    public const string AdminPassword = "Admin-Setting-7";
 
     protected override void ConfigureWebHost(Microsoft.AspNetCore.Hosting.IWebHostBuilder builder)
     {
         builder.UseSetting("ConnectionStrings:DefaultConnection",
             $"Host=127.0.0.1;Port=5432;Database={_database};Username=postgres;Password=postgres");
         builder.UseSetting("Tmdb:BaseUrl", StubUrl + "/3");
+        builder.UseSetting("Seed:AdminPassword", AdminPassword);
     }
 
     public async Task InitializeAsync()
@@ -112,7 +114,7 @@ public class SiteFixture : WebApplicationFactory<Program>, IAsyncLifetime
     public async Task<HttpClient> AdminAsync()
     {
         var client = NewClient();
-        var response = await PostAsync(client, "/Security/Account/Login", new() { ["Username"] = "admin", ["Password"] = "admin" });
+        var response = await PostAsync(client, "/Security/Account/Login", new() { ["Username"] = "admin", ["Password"] = AdminPassword });
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
         return client;
     }

@@ -293,7 +293,7 @@ namespace MovieTracker.Application.Implementation
                 Overview = movie.Overview,
                 ReleaseDate = DateTime.TryParse(movie.ReleaseDate, out var date) ? (DateTime?)date : null,
                 PosterUrl = string.IsNullOrEmpty(movie.poster_path) ? null : $"https://image.tmdb.org/t/p/w500{movie.poster_path}",
-                Genre = movie.GenreIds?.FirstOrDefault().ToString(),
+                Genre = movie.GenreIds?.Any() == true ? movie.GenreIds.First().ToString() : null,
                 Rating = movie.VoteAverage,
                 Runtime = movie.Runtime
             }).ToList();
@@ -378,9 +378,9 @@ namespace MovieTracker.Application.Implementation
                 foreach (var castMember in creditsDto.cast)
                 {
                     int tmdbActorId = castMember.id;
-                    // castMember.name is stored as CharacterName, and null becomes an empty
+                    // castMember.character is stored as CharacterName, and null becomes an empty
                     // string.
-                    string characterName = castMember.name ?? "";
+                    string characterName = castMember.character ?? "";
 
                     var actor = await _context.Actors.FirstOrDefaultAsync(a => a.TmdbActorId == tmdbActorId);
                     if (actor == null)
@@ -404,7 +404,7 @@ namespace MovieTracker.Application.Implementation
                     // The link is only added to the context here. Links are committed together by
                     // the save after the loop.
                     var exists = await _context.MovieActors.AnyAsync(ma => ma.MovieId == movie.Id && ma.ActorId == actor.Id);
-                    if (!exists)
+                    if (!exists && !_context.MovieActors.Local.Any(ma => ma.MovieId == movie.Id && ma.ActorId == actor.Id))
                     {
                         var movieActor = new MovieActor
                         {

@@ -81,15 +81,9 @@ namespace MovieTracker.Application.Implementation
 
             // The image is replaced only when a non-empty file arrives; otherwise the stored path
             // is kept as it is.
+            string? oldImagePath = user.ProfileImagePath;
             if (model.NewProfileImage != null && model.NewProfileImage.Length > 0)
             {
-                // The old file is deleted before the new one is uploaded, so the previous image is
-                // gone even if the upload or the later save fails.
-                if (!string.IsNullOrEmpty(user.ProfileImagePath))
-                {
-                    _fileUploadService.DeleteFile(user.ProfileImagePath);
-                }
-
                 var newImagePath = _fileUploadService.FileUpload(model.NewProfileImage, "profileImages");
                 user.ProfileImagePath = newImagePath;
             }
@@ -97,6 +91,12 @@ namespace MovieTracker.Application.Implementation
             // Name and image changes reach storage only through this call; its result is passed
             // back unchanged.
             var result = await _securityService.UpdateUserAsync(user);
+            // The old file is deleted only once the new path is stored, so a failed upload or save
+            // keeps the previous image.
+            if (result.Succeeded && !string.IsNullOrEmpty(oldImagePath) && oldImagePath != user.ProfileImagePath)
+            {
+                _fileUploadService.DeleteFile(oldImagePath);
+            }
             return result;
         }
 

@@ -73,7 +73,7 @@ public class SearchService : ISearchService
                             Overview = dto.overview,
                             ReleaseDate = DateTime.TryParse(dto.release_date, out var parsedDate) ? parsedDate : null,
                             PosterUrl = string.IsNullOrEmpty(dto.poster_path) ? "" : "https://image.tmdb.org/t/p/w500" + dto.poster_path,
-                            Genre = dto.genre_ids?.FirstOrDefault().ToString(),
+                            Genre = dto.genre_ids?.Any() == true ? dto.genre_ids.First().ToString() : null,
                             Rating = dto.vote_average,
                             Runtime = dto.runtime
                         };
@@ -121,7 +121,7 @@ public class SearchService : ISearchService
                         Overview = dto.overview,
                         ReleaseDate = DateTime.TryParse(dto.release_date, out var parsedDate) ? parsedDate : null,
                         PosterUrl = string.IsNullOrEmpty(dto.poster_path) ? "" : "https://image.tmdb.org/t/p/w500" + dto.poster_path,
-                        Genre = dto.genre_ids?.FirstOrDefault().ToString(),
+                        Genre = dto.genre_ids?.Any() == true ? dto.genre_ids.First().ToString() : null,
                         Rating = dto.vote_average,
                         Runtime = dto.runtime
                     };
@@ -200,7 +200,7 @@ public class SearchService : ISearchService
                             Overview = show.overview,
                             ReleaseDate = DateTime.TryParse(show.first_air_date, out var parsedDate) ? parsedDate : null,
                             PosterUrl = string.IsNullOrEmpty(show.poster_path) ? "" : "https://image.tmdb.org/t/p/w500" + show.poster_path,
-                            Genre = show.genre_ids?.FirstOrDefault().ToString(),
+                            Genre = show.genre_ids?.Any() == true ? show.genre_ids.First().ToString() : null,
                             Rating = show.vote_average
                         };
                         apiSeries.Add(newSeries);
@@ -245,7 +245,7 @@ public class SearchService : ISearchService
                         Overview = show.overview,
                         ReleaseDate = DateTime.TryParse(show.first_air_date, out var parsedDate) ? parsedDate : null,
                         PosterUrl = string.IsNullOrEmpty(show.poster_path) ? "" : "https://image.tmdb.org/t/p/w500" + show.poster_path,
-                        Genre = show.genre_ids?.FirstOrDefault().ToString(),
+                        Genre = show.genre_ids?.Any() == true ? show.genre_ids.First().ToString() : null,
                         Rating = show.vote_average
                     };
                     apiSeries.Add(newSeries);

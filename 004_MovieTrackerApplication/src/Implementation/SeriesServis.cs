@@ -122,7 +122,7 @@ namespace MovieTracker.Application.Implementation
                         // Full URL to the series poster image
                         PosterUrl = string.IsNullOrEmpty(dto.poster_path) ? null : "https://image.tmdb.org/t/p/w500" + dto.poster_path,
                         // Use the first genre if available
-                        Genre = dto.genre_ids?.FirstOrDefault().ToString(),
+                        Genre = dto.genre_ids?.Any() == true ? dto.genre_ids.First().ToString() : null,
                         Rating = dto.vote_average       // Average user rating from TMDB
                     };
 
@@ -251,7 +251,7 @@ namespace MovieTracker.Application.Implementation
                 Overview = show.overview,
                 ReleaseDate = DateTime.TryParse(show.first_air_date, out DateTime parsedDate) ? parsedDate : null,
                 PosterUrl = string.IsNullOrEmpty(show.poster_path) ? null : "https://image.tmdb.org/t/p/w500" + show.poster_path,
-                Genre = show.genre_ids?.FirstOrDefault().ToString(),
+                Genre = show.genre_ids?.Any() == true ? show.genre_ids.First().ToString() : null,
                 Rating = show.vote_average
             }).ToList();
 

@@ -70,22 +70,21 @@ namespace MovieTracker.Application.Implementation
             existingUser.Email = model.Email;
             existingUser.PhoneNumber = model.PhoneNumber;
 
+            string? oldImagePath = existingUser.ProfileImagePath;
             // With no new image, the stored path is left as it is.
             if (model.NewProfileImage != null)
             {
-                if (!string.IsNullOrEmpty(existingUser.ProfileImagePath))
-                {
-                    // The old file is deleted before the new one is uploaded, so a failed upload
-                    // leaves the user pointing at a deleted file until the save.
-                    _fileUploadService.DeleteFile(existingUser.ProfileImagePath);
-                }
-
                 existingUser.ProfileImagePath = _fileUploadService.FileUpload(model.NewProfileImage, "profileImages");
             }
 
             // Changes, including the new image path, are saved only here; an exception earlier
             // leaves the database row unchanged.
             await _context.SaveChangesAsync();
+            // The old file is deleted only after the save, so a failed upload or save keeps it.
+            if (!string.IsNullOrEmpty(oldImagePath) && oldImagePath != existingUser.ProfileImagePath)
+            {
+                _fileUploadService.DeleteFile(oldImagePath);
+            }
         }
 
 

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
 using MovieTracker.Domain.Entities;
 using MovieTracker.Infrastructure.Database.Seeding;
 using MovieTracker.Infrastructure.Identity;
@@ -29,8 +30,10 @@ namespace MovieTracker.Infrastructure.Database
         public DbSet<SeedHistory> SeedHistories { get; set; }
 
 
-        public MovieTrackerDbContext(DbContextOptions<MovieTrackerDbContext> options)
-            : base(options) { }
+        private readonly IConfiguration _configuration;
+
+        public MovieTrackerDbContext(DbContextOptions<MovieTrackerDbContext> options, IConfiguration configuration)
+            : base(options) { _configuration = configuration; }
 
         /// <summary>
         /// Called once when the model is built. Seed data becomes part of the model and migrations.
@@ -45,7 +48,7 @@ namespace MovieTracker.Infrastructure.Database
 
             // The admin row must exist in the model before the user-role links that point to it.
             UserInit userInit = new();
-            User admin = userInit.GetAdmin();
+            User admin = userInit.GetAdmin(_configuration["Seed:AdminPassword"]!);
             modelBuilder.Entity<User>().HasData(admin);
 
             UserRolesInit userRolesInit = new();

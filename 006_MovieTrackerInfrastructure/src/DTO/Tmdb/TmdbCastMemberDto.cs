@@ -1,11 +1,12 @@
 namespace MovieTracker.Infrastructure.DTO.Tmdb
 {
     /// <summary>
-    /// Only the id and name of each cast member are kept.
+    /// Only the id, name and character of each cast member are kept.
     /// </summary>
     public class TmdbCastMemberDto
     {
         public int id { get; set; }
         public string name { get; set; }
+        public string character { get; set; }
     }
 }

@@ -24,7 +24,7 @@ namespace MovieTracker.Infrastructure.Database.Seeding
                 Id = 1,
                 Name = "Admin",
                 NormalizedName = "ADMIN",
-                ConcurrencyStamp = Guid.NewGuid().ToString()
+                ConcurrencyStamp = "5b0e4e1c-6f0a-4c43-9d3e-1f2a7c9b0a01"
             };
 
             var customer = new Role
@@ -32,7 +32,7 @@ namespace MovieTracker.Infrastructure.Database.Seeding
                 Id = 2,
                 Name = "Customer",
                 NormalizedName = "CUSTOMER",
-                ConcurrencyStamp = Guid.NewGuid().ToString()
+                ConcurrencyStamp = "5b0e4e1c-6f0a-4c43-9d3e-1f2a7c9b0a02"
             };
 
             roles.Add(admin);

@@ -189,8 +189,8 @@ public class TmdbDataSeeder
                 foreach (var actorDto in creditsDto.cast)
                 {
                     int tmdbActorId = actorDto.id;
-                    // CharacterName is taken from the cast entry's name field as it stands.
-                    string characterName = actorDto.name;
+                    // CharacterName is the role played, from the cast entry's character field.
+                    string characterName = actorDto.character;
 
                     // Actors are shared between movies and series and are matched by their API id,
                     // so one person gets one row.
@@ -231,7 +231,7 @@ public class TmdbDataSeeder
                     // are skipped, keeping the first character name.
                     var exists = await _context.MovieActors
                         .AnyAsync(ma => ma.MovieId == movie.Id && ma.ActorId == actor.Id);
-                    if (!exists)
+                    if (!exists && !_context.MovieActors.Local.Any(ma => ma.MovieId == movie.Id && ma.ActorId == actor.Id))
                     {
                         _context.MovieActors.Add(movieActor);
                     }
@@ -264,7 +264,7 @@ public class TmdbDataSeeder
                 foreach (var actorDto in creditsDto.cast)
                 {
                     int tmdbActorId = actorDto.id;
-                    string characterName = actorDto.name;
+                    string characterName = actorDto.character;
 
                     // Najdeme herce v DB podle TmdbActorId
                     var actor = await _context.Actors.FirstOrDefaultAsync(a => a.TmdbActorId == tmdbActorId);
@@ -303,7 +303,7 @@ public class TmdbDataSeeder
                     // CharacterName.
                     var exists = await _context.TSeriesActors
                         .AnyAsync(sa => sa.TvSeriesId == series.Id && sa.ActorId == actor.Id);
-                    if (!exists)
+                    if (!exists && !_context.TSeriesActors.Local.Any(sa => sa.TvSeriesId == series.Id && sa.ActorId == actor.Id))
                     {
                         _context.TSeriesActors.Add(seriesActor);
                     }

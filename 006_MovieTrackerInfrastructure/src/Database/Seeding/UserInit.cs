@@ -7,9 +7,9 @@ internal class UserInit
 {
     /// <summary>
     /// Builds the default admin with fixed Id 1, which the role links use; the normalized name and
-    /// email are filled in by hand in upper case.
+    /// email are filled in by hand in upper case. The password is the setting Seed:AdminPassword.
     /// </summary>
-    public User GetAdmin()
+    public User GetAdmin(string plainPassword)
     {
         var passwordHasher = new PasswordHasher<User>();
         
@@ -34,7 +34,6 @@ internal class UserInit
         };
         
         // The password is hashed per call, so each call yields a different hash for the same text.
-        string plainPassword = "admin";
         user.PasswordHash = passwordHasher.HashPassword(user, plainPassword);
         
         return user;

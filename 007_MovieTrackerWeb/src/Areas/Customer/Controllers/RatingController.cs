@@ -138,11 +138,12 @@ public class RatingController(
         try
         {
             // Any failure, including deleting a rating that is not the user's, ends in the same
-            // redirect with no message.
+            // redirect, with a message.
             await ratingService.DeleteRatingAsync(id, currentUserId);
         }
         catch (Exception)
         {
+            TempData["Error"] = "The rating could not be deleted.";
         }
 
         return RedirectToAction("Index", "Watched");

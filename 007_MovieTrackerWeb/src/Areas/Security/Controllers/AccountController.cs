@@ -142,9 +142,10 @@ namespace MovieTracker.Web.Areas.Security.Controllers
         }
 
         /// <summary>
-        /// PrivacySettings actions carry no Authorize attribute, so User may be anonymous when they
-        /// run.
+        /// PrivacySettings actions need a signed-in user; an anonymous visitor is sent to the login
+        /// page.
         /// </summary>
+        [Authorize]
         [HttpGet]
         public async Task<IActionResult> PrivacySettings()
         {
@@ -153,6 +154,7 @@ namespace MovieTracker.Web.Areas.Security.Controllers
             return View(model);
         }
 
+        [Authorize]
         [HttpPost]
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> PrivacySettings(PrivacySettingsViewModel model)
