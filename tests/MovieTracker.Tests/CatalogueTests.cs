@@ -172,7 +172,7 @@ public class CatalogueTests(SiteFixture site)
         Assert.Equal(4, series.Seasons.Single(s => s.SeasonNumber == 2).Episodes.Count);
         Assert.Equal(4, await db.TSeriesActors.CountAsync(sa => sa.TvSeriesId == series.Id));
         Assert.Equal("Charlie,Judge Orlov,Sergeant Vale", string.Join(",",
-            await db.MovieActors.Where(ma => ma.Movie.ApiMovieId == 9029).Select(ma => ma.CharacterName).OrderBy(c => c).ToListAsync()));
+            await db.MovieActors.Where(ma => ma.Movie!.ApiMovieId == 9029).Select(ma => ma.CharacterName).OrderBy(c => c).ToListAsync()));
         Assert.Equal("Agent Kell,Captain Hale,Jo,Nico", string.Join(",",
             await db.TSeriesActors.Where(sa => sa.TvSeriesId == series.Id).Select(sa => sa.CharacterName).OrderBy(c => c).ToListAsync()));
     }
@@ -202,9 +202,9 @@ public class CatalogueTests(SiteFixture site)
         await new MovieService(tmdb.Client(), db).GetMovieCastAsync(880111);
 
         Assert.Equal("Elder twin,Elder twin", string.Join(",",
-            await db.MovieActors.Where(ma => ma.Actor.TmdbActorId == 880210).Select(ma => ma.CharacterName).ToListAsync()));
+            await db.MovieActors.Where(ma => ma.Actor!.TmdbActorId == 880210).Select(ma => ma.CharacterName).ToListAsync()));
         Assert.Equal("Elder twin", Assert.Single(
-            await db.TSeriesActors.Where(sa => sa.Actor.TmdbActorId == 880210).Select(sa => sa.CharacterName).ToListAsync()));
+            await db.TSeriesActors.Where(sa => sa.Actor!.TmdbActorId == 880210).Select(sa => sa.CharacterName).ToListAsync()));
     }
 
     [Fact]
