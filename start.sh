@@ -7,4 +7,4 @@ dotnet build stubs/TmdbStub -v q -nologo
 dotnet run --no-build --project stubs/TmdbStub --urls http://127.0.0.1:5005 &
 stub=$!
 trap 'kill $stub' EXIT
-Tmdb__BaseUrl=http://127.0.0.1:5005/3 dotnet run --project 007_MovieTrackerWeb/src --urls http://127.0.0.1:5000
+Tmdb__BaseUrl=http://127.0.0.1:5005/3 dotnet run --project src/MovieTracker.Web --urls http://127.0.0.1:5000
