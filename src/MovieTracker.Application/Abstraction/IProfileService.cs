@@ -12,7 +12,7 @@ namespace MovieTracker.Application.Abstraction
         /// </summary>
         Task<ProfileViewModel> GetProfileAsync(ClaimsPrincipal principal);
         Task<IdentityResult> UpdateProfileAsync(ProfileViewModel model, ClaimsPrincipal principal);
-        Task<ProfileViewModel> GetProfileByUserNameAsync(string UserName);
+        Task<ProfileViewModel> GetProfileByUserNameAsync(string userName);
         /// <summary>
         /// The user id is a string here, while IUserAppService takes an int id.
         /// </summary>

@@ -100,23 +100,23 @@ namespace MovieTracker.Application.Implementation
             return result;
         }
 
-        public async Task<ProfileViewModel> GetProfileByUserNameAsync(string UserName)
+        public async Task<ProfileViewModel> GetProfileByUserNameAsync(string userName)
         {
-            User UserByName = await _securityService.FindUserByUsername(UserName);
+            User userByName = await _securityService.FindUserByUsername(userName);
 
-            if (UserByName == null)
+            if (userByName == null)
             {
                 return null;
             }
 
             return new ProfileViewModel
             {
-                UserName = UserByName.UserName,
-                Email = UserByName.Email,
-                FirstName = UserByName.FirstName,
-                LastName = UserByName.LastName,
-                JoinedDate = UserByName.CreatedDate,
-                ProfileImagePath = UserByName.ProfileImagePath
+                UserName = userByName.UserName,
+                Email = userByName.Email,
+                FirstName = userByName.FirstName,
+                LastName = userByName.LastName,
+                JoinedDate = userByName.CreatedDate,
+                ProfileImagePath = userByName.ProfileImagePath
             };
         }
 
@@ -134,11 +134,11 @@ namespace MovieTracker.Application.Implementation
             }
             // The id is parsed only after the user is found, and int.Parse throws on a non-numeric
             // id such as "abc" rather than returning null.
-            int IDD = int.Parse(userId);
+            int parsedUserId = int.Parse(userId);
             // Movie and TvSeries are loaded eagerly so that each rating in the view model carries
             // its title.
             var userRatings = await _context.Ratings
-       .Where(r => r.UserId == IDD)
+       .Where(r => r.UserId == parsedUserId)
        .Include(r => r.Movie)
        .Include(r => r.TvSeries)
        .ToListAsync();
@@ -161,8 +161,8 @@ namespace MovieTracker.Application.Implementation
             // services are not called.
             if (user.IsToWatchListPublic)
             {
-                var toWatchMovies = await _movieService.GetToWatchList(IDD);
-                var toWatchSeries = await _seriesService.GetToWatchSeriesList(IDD);
+                var toWatchMovies = await _movieService.GetToWatchList(parsedUserId);
+                var toWatchSeries = await _seriesService.GetToWatchSeriesList(parsedUserId);
 
                 profile.ToWatchMovies = toWatchMovies;
                 profile.ToWatchSeries = toWatchSeries;
@@ -170,8 +170,8 @@ namespace MovieTracker.Application.Implementation
 
             if (user.IsWatchedListPublic)
             {
-               var watchedMovies = await _movieService.GetWatchedList(IDD);
-               var watchedSeries = await _seriesService.GetWatchedSeriesList(IDD);
+               var watchedMovies = await _movieService.GetWatchedList(parsedUserId);
+               var watchedSeries = await _seriesService.GetWatchedSeriesList(parsedUserId);
 
                 profile.WatchedMovies = watchedMovies;
                 profile.WatchedSeries = watchedSeries;

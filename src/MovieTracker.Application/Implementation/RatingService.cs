@@ -101,16 +101,16 @@ namespace MovieTracker.Application.Implementation
         /// </summary>
         public async Task<bool> DeleteReviewAsync(int reviewId)
         {
-            var IsReviewFound = false;
+            var isReviewFound = false;
             var review = _context.Ratings.FirstOrDefault(r => r.Id == reviewId);
             if (review == null)
             {
-                return IsReviewFound;
+                return isReviewFound;
             }
             _context.Ratings.Remove(review);
             await _context.SaveChangesAsync();
-            IsReviewFound = true;
-            return IsReviewFound;
+            isReviewFound = true;
+            return isReviewFound;
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace MovieTracker.Application.ViewModels
             IsWatchlisted = UserToWatchMovieApiIds.Contains(series.ApiSeriesId),
             MainPath = series.PosterUrl,
             PosterPath = series.PosterUrl,
-            CreditScoreValue = series.Rating ?? 0
+            TmdbScore = series.Rating ?? 0
         };
     }
 }

@@ -12,6 +12,6 @@ namespace MovieTracker.Application.ViewModels
         public bool IsWatchlisted { get; set; }
         public string? MainPath { get; set; }
         public string? PosterPath { get; set; }
-        public decimal CreditScoreValue { get; set; }
+        public decimal TmdbScore { get; set; }
     }
 }

@@ -13,6 +13,6 @@ namespace MovieTracker.Application.ViewModels
         public string? WatchedPoster => Movie?.PosterUrl ?? TvSeries?.PosterUrl;
         // Nothing stores when a title was watched; the user's rating date is the nearest one.
         public DateTime? WatchedDate => UserRating?.CreatedDate;
-        public int? UserMovieHateRate => UserRating?.Score;
+        public int? UserScore => UserRating?.Score;
     }
 }

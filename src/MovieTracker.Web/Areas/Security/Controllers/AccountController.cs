@@ -13,9 +13,9 @@ namespace MovieTracker.Web.Areas.Security.Controllers
     public class AccountController : Controller
     {
         private IAccountService _accountService;
-        public AccountController(IAccountService security)
+        public AccountController(IAccountService accountService)
         {
-            _accountService = security;
+            _accountService = accountService;
         }
 
         /// <summary>
