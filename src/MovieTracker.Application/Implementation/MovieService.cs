@@ -88,7 +88,7 @@ namespace MovieTracker.Application.Implementation
                         ApiMovieId = dto.Id,
                         Title = dto.Title,
                         Overview = dto.Overview,
-                        ReleaseDate = DateTime.TryParse(dto.ReleaseDate, out var parsedDate) ? (DateTime?)parsedDate : null,
+                        ReleaseDate = DateTime.TryParse(dto.ReleaseDate, out var parsedDate) ? parsedDate : null,
                         PosterUrl = string.IsNullOrEmpty(dto.poster_path) ? null : $"https://image.tmdb.org/t/p/w500{dto.poster_path}",
                         Genre = dto.GenreIds?.Any() == true ? dto.GenreIds.First().ToString() : null,
                         Rating = dto.VoteAverage,
@@ -291,7 +291,7 @@ namespace MovieTracker.Application.Implementation
                 ApiMovieId = movie.Id,
                 Title = movie.Title,
                 Overview = movie.Overview,
-                ReleaseDate = DateTime.TryParse(movie.ReleaseDate, out var date) ? (DateTime?)date : null,
+                ReleaseDate = DateTime.TryParse(movie.ReleaseDate, out var date) ? date : null,
                 PosterUrl = string.IsNullOrEmpty(movie.poster_path) ? null : $"https://image.tmdb.org/t/p/w500{movie.poster_path}",
                 Genre = movie.GenreIds?.Any() == true ? movie.GenreIds.First().ToString() : null,
                 Rating = movie.VoteAverage,
@@ -391,7 +391,7 @@ namespace MovieTracker.Application.Implementation
                             TmdbActorId = actorDetails.id,
                             Name = actorDetails.name,
                             Biography = actorDetails.biography,
-                            Birthday = DateTime.TryParse(actorDetails.birthday, out var parsedDate) ? (DateTime?)parsedDate : null,
+                            Birthday = DateTime.TryParse(actorDetails.birthday, out var parsedDate) ? parsedDate : null,
                             PlaceOfBirth = actorDetails.place_of_birth,
                             ProfileUrl = !string.IsNullOrEmpty(actorDetails.profile_path) ? $"https://image.tmdb.org/t/p/w500{actorDetails.profile_path}" : null
                         };
@@ -443,7 +443,7 @@ namespace MovieTracker.Application.Implementation
                 TmdbActorId = actorDto.id,
                 Name = actorDto.name,
                 Biography = actorDto.biography,
-                Birthday = DateTime.TryParse(actorDto.birthday, out var parsedDate) ? (DateTime?)parsedDate : null,
+                Birthday = DateTime.TryParse(actorDto.birthday, out var parsedDate) ? parsedDate : null,
                 PlaceOfBirth = actorDto.place_of_birth,
                 ProfileUrl = !string.IsNullOrEmpty(actorDto.profile_path) ? $"https://image.tmdb.org/t/p/w500{actorDto.profile_path}" : null
             };

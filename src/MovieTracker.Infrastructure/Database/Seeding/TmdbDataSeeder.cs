@@ -100,7 +100,7 @@ public class TmdbDataSeeder
                     ApiMovieId = movieDetail.id,
                     Title = movieDetail.title,
                     Overview = movieDetail.overview,
-                    ReleaseDate = DateTime.TryParse(movieDetail.release_date, out var parsedDate) ? parsedDate : (DateTime?)null,
+                    ReleaseDate = DateTime.TryParse(movieDetail.release_date, out var parsedDate) ? parsedDate : null,
                     PosterUrl = !string.IsNullOrWhiteSpace(movieDetail.poster_path) ? $"https://image.tmdb.org/t/p/w500{movieDetail.poster_path}" : null,
                     Rating = movieDetail.vote_average.HasValue ? Math.Round(movieDetail.vote_average.Value, 2) : null,
                     Runtime = movieDetail.runtime,
@@ -151,7 +151,7 @@ public class TmdbDataSeeder
                     Overview = seriesDetail.overview,
                     ReleaseDate = DateTime.TryParse(seriesDetail.first_air_date, out var parsedDate)
                         ? parsedDate
-                        : (DateTime?)null,
+                        : null,
                     PosterUrl = !string.IsNullOrWhiteSpace(seriesDetail.poster_path)
                         ? $"https://image.tmdb.org/t/p/w500{seriesDetail.poster_path}"
                         : null,
@@ -206,7 +206,7 @@ public class TmdbDataSeeder
                             Biography = realActorDto.biography,
                             Birthday = DateTime.TryParse(realActorDto.birthday, out var parsedDate)
                                 ? parsedDate
-                                : (DateTime?)null,
+                                : null,
                             PlaceOfBirth = realActorDto.place_of_birth,
                             ProfileUrl = !string.IsNullOrEmpty(realActorDto.profile_path)
                                 ? $"https://image.tmdb.org/t/p/w500{realActorDto.profile_path}"
@@ -279,7 +279,7 @@ public class TmdbDataSeeder
                             Biography = realActorDto.biography,
                             Birthday = DateTime.TryParse(realActorDto.birthday, out var parsedDate)
                                 ? parsedDate
-                                : (DateTime?)null,
+                                : null,
                             PlaceOfBirth = realActorDto.place_of_birth,
                             ProfileUrl = !string.IsNullOrEmpty(realActorDto.profile_path)
                                 ? $"https://image.tmdb.org/t/p/w500{realActorDto.profile_path}"
