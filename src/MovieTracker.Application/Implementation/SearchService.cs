@@ -95,15 +95,13 @@ public class SearchService : ISearchService
             // Position within the online results after the local ones: with 25 local matches, page
             // 3 gives 40 - 25 = 15.
             int apiOffset = globalStart - localCount;
-            int apiPageSize = 20;
             // Online results that are stored were skipped on earlier pages too, so the count starts
             // again at online page 1: offset 45 skips the first 45 new titles.
             int apiPage = 1;
-            int skipInPage = apiOffset;
             var apiMovies = new List<Movie>();
 
-            // Collects enough to drop the leading skipInPage items and still fill a page.
-            while (apiMovies.Count < skipInPage + pageSize)
+            // Collects enough to drop the leading apiOffset items and still fill a page.
+            while (apiMovies.Count < apiOffset + pageSize)
             {
                 var apiResults = await _tmdbApiClient.SearchMoviesAsync(query, apiPage);
                 var dtoMovies = apiResults.Results;
@@ -127,14 +125,14 @@ public class SearchService : ISearchService
                     };
                     apiMovies.Add(movie);
 
-                    if (apiMovies.Count >= skipInPage + pageSize)
+                    if (apiMovies.Count >= apiOffset + pageSize)
                         break;
                 }
                 apiPage++;
             }
 
             // Fewer than 20 items come back when the online results run out.
-            result.AddRange(apiMovies.Skip(skipInPage).Take(pageSize));
+            result.AddRange(apiMovies.Skip(apiOffset).Take(pageSize));
         }
 
         return result;
@@ -219,15 +217,13 @@ public class SearchService : ISearchService
         {
             // Весь pageSize из API с точным смещением
             int apiOffset = globalStart - localCount;
-            int apiPageSize = 20;
             // Offset 20 skips the first 20 new series, counted from online page 1.
             int apiPage = 1;
-            int skipInPage = apiOffset;
 
             var apiSeries = new List<TvSeries>();
 
             // Loops until the page plus the skipped prefix is gathered, or the results end.
-            while (apiSeries.Count < skipInPage + pageSize)
+            while (apiSeries.Count < apiOffset + pageSize)
             {
                 var dto = await _tmdbApiClient.SearchTvSeriesAsync(query, apiPage);
                 if (dto.Results == null || !dto.Results.Any())
@@ -250,7 +246,7 @@ public class SearchService : ISearchService
                     };
                     apiSeries.Add(newSeries);
 
-                    if (apiSeries.Count >= skipInPage + pageSize)
+                    if (apiSeries.Count >= apiOffset + pageSize)
                         break;
                 }
 
@@ -258,7 +254,7 @@ public class SearchService : ISearchService
             }
 
             // Drops items belonging to the previous page before taking 20.
-            result.AddRange(apiSeries.Skip(skipInPage).Take(pageSize));
+            result.AddRange(apiSeries.Skip(apiOffset).Take(pageSize));
         }
 
         return result;
